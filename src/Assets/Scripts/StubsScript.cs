@@ -1,0 +1,7 @@
+using UnityEngine;
+using Normal.Realtime;
+
+public class StubsScript : MonoBehaviour
+{
+    public RealtimeView realtimeviw;
+}
