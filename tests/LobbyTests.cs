@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -49,5 +52,106 @@ public class LobbyTests
         lobby.quitButton.onClick.Invoke();
 
         Assert.True(Application.quitCalled);
+    }
+
+    [Fact]
+    public void JoiningSpawnsOwnedNamedPlayerEndsMenuAndManagerSurvivesSceneLoads()
+    {
+        var player = lobby.Join("Zorvix_1");
+
+        Assert.True(player.realtimeView.isOwnedLocallySelf);
+        Assert.Equal("Zorvix_1", player.playernametag.text);
+        Assert.True(player.mask.activeSelf);
+        Assert.False(lobby.music);
+        Assert.False(lobby.menuCamera.activeSelf);
+        SceneManager.LoadScene("UpdateEM");
+        Assert.True(lobby.realtime.GetComponent<PlayerManager>());
+        Assert.False(lobby.ground);
+    }
+
+    [Fact]
+    public void LocalPlayerTakesCameraWalksRunsJumpsLooksAndRespawns()
+    {
+        var player = lobby.Join("Alice");
+        var camera = player.playerCamera;
+        Assert.True(camera.GetComponent<AudioListener>().enabled);
+        Assert.Equal(1, camera.depth);
+        Assert.Same(camera, Camera.main);
+        Assert.Same(player.gameObject, lobby.coffeeMachine.player);
+        Assert.Equal(6, player.stepsManager.gameObject.layer);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.False(player.mask.activeSelf);
+
+        Input.Hold(KeyCode.W);
+        Host.Run(1);
+        Assert.Equal(1, player.pt._playermovemode);
+        Assert.Equal(7.5f, player.transform.position.z, 1);
+        Assert.InRange(camera.fieldOfView, 75, 80);
+        Input.Hold(KeyCode.LeftShift);
+        Host.Run(1);
+        Assert.Equal(2, player.pt._playermovemode);
+        Assert.Equal(19f, player.transform.position.z, 1);
+        Assert.InRange(camera.fieldOfView, 85, 90);
+
+        Input.Release(KeyCode.W);
+        Input.Hold(KeyCode.Space);
+        Host.Run(0.2f);
+        Assert.InRange(player.transform.position.y, 1.5f, 2f);
+        Input.Release(KeyCode.Space);
+        Host.Run(1);
+        Assert.Equal(0.5f, player.transform.position.y, 3);
+        Assert.Equal(0, player.playerMoveMode);
+
+        Input.SetAxis("Mouse Y", -50);
+        Input.SetAxis("Mouse X", 45);
+        Host.Frame();
+        Assert.Equal(-0.7071f, camera.transform.forward.y, 3);
+        Assert.Equal(1, player.transform.forward.x, 3);
+        Assert.Equal(0, (camera.transform.rotation * Quaternion.Euler(0, 90, -90) * Vector3.forward - player.head.forward).magnitude, 4);
+
+        player.transform.position = new Vector3(5, -50, 5);
+        Host.Frame();
+        Assert.Equal(new Vector3(0, 10, 0), player.transform.position);
+        Assert.Equal(100, camera.fieldOfView);
+    }
+
+    [Fact]
+    public void FootstepsFollowMoveModeAndGroundAndStopInTheAir()
+    {
+        var steps = lobby.Join("Alice").stepsManager;
+        int Played(List<AudioSource> sources) => sources.Sum(s => s.timesPlayed);
+        Host.Run(1);
+        Assert.Equal(0, Played(steps.grassSteps));
+        Input.Hold(KeyCode.W);
+        Host.Run(2);
+        Assert.Equal(4, Played(steps.grassSteps));
+
+        Input.Release(KeyCode.W);
+        lobby.ground.material = new Material("Planks");
+        Host.Frame();
+        Input.Hold(KeyCode.W);
+        Input.Hold(KeyCode.LeftShift);
+        Host.Run(1);
+        Assert.Equal(4, Played(steps.woodSteps));
+        lobby.ground.material = new Material("Cloud");
+        Host.Run(1);
+        Assert.Equal(4, Played(steps.cloudSteps));
+
+        steps.transform.parent.position = new Vector3(0, 30, 0);
+        Host.Frame();
+        int before = Played(steps.cloudSteps);
+        Host.Run(1);
+        Assert.Equal(before, Played(steps.cloudSteps));
+    }
+
+    [Fact]
+    public void NameTagFacesAwayFromTheCamera()
+    {
+        var tag = lobby.Join("Alice").playernametag.transform;
+        tag.localPosition = new Vector3(3, 1, 4);
+        Host.Frame();
+
+        var away = (tag.position - Camera.main.transform.position).normalized;
+        Assert.Equal(1, Vector3.Dot(away, tag.forward), 4);
     }
 }
