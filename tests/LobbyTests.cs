@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Normal.Realtime;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -153,5 +154,52 @@ public class LobbyTests
 
         var away = (tag.position - Camera.main.transform.position).normalized;
         Assert.Equal(1, Vector3.Dot(away, tag.forward), 4);
+    }
+
+    /// <summary>A second client joins the lobby; its copy of the given player.</summary>
+    static PlayerController OtherClientsCopy(PlayerController player)
+    {
+        player.name = "Mine";
+        Scenes.Make("Other").AddComponent<Realtime>().Connect("Lobby", default);
+        return GameObject.Find("Player Object").GetComponent<PlayerController>();
+    }
+
+    [Fact]
+    public void OtherClientSeesNameMovesAndPosition()
+    {
+        var player = lobby.Join("Alice");
+        var copy = OtherClientsCopy(player);
+        Host.Frame();
+
+        Assert.False(copy.realtimeView.isOwnedLocallyInHierarchy);
+        Assert.Equal("Alice", copy.playernametag.text);
+        Input.Hold(KeyCode.W);
+        Host.Run(0.5f);
+        Assert.True(copy.anim.GetBool("isWalking"));
+        Assert.False(copy.anim.GetBool("isRunning"));
+        Input.Hold(KeyCode.LeftShift);
+        Host.Run(0.5f);
+        Assert.True(copy.anim.GetBool("isRunning"));
+        Input.Release(KeyCode.W);
+        Host.Run(0.1f);
+        Assert.Equal(player.transform.position, copy.transform.position);
+        Assert.NotEqual(0, copy.transform.position.z);
+    }
+
+    [Fact]
+    public void KnockedFromAnotherClientRagdollsTheOwnersPlayerForFiveSeconds()
+    {
+        var player = lobby.Join("Alice");
+        OtherClientsCopy(player).GetComponent<PT_Script>().SetKnocked(true);
+        Host.Run(0.05f);
+
+        Assert.True(player.ragModel.activeSelf);
+        Assert.False(player.normModel.activeSelf);
+        Assert.All(player.objectsToRequestOwnership, bone => Assert.True(bone.GetComponent<RealtimeTransform>().enabled));
+        Host.Run(4.9f);
+        Assert.True(player.ragModel.activeSelf);
+        Host.Run(0.1f);
+        Assert.False(player.ragModel.activeSelf);
+        Assert.True(player.normModel.activeSelf);
     }
 }
