@@ -202,4 +202,49 @@ public class LobbyTests
         Assert.False(player.ragModel.activeSelf);
         Assert.True(player.normModel.activeSelf);
     }
+
+    [Fact]
+    public void CoffeeMachineFreezesPlayerForSuperGarioAndFreesItOnceUnloadedAndASecondPassed()
+    {
+        var player = lobby.Join("Alice");
+        var superGario = SceneManager.GetSceneByName("Super Gario");
+        Input.Hold(KeyCode.S);
+        Host.Run(1);
+
+        Assert.True(superGario.isLoaded);
+        Assert.False(player.enabled);
+        Assert.False(player.characterController.enabled);
+        Input.Release(KeyCode.S);
+        Input.Hold(KeyCode.D);
+        Host.Run(0.3f);
+        Assert.False(superGario.isLoaded);
+        Assert.False(player.enabled);
+        Host.Run(0.5f);
+        Assert.True(player.enabled);
+        Assert.True(player.characterController.enabled);
+        float x = player.transform.position.x;
+        Host.Run(0.2f);
+        Assert.True(player.transform.position.x > x);
+    }
+
+    [Fact]
+    public void GarioRunsAtSeventeenAndJumpsAtTen()
+    {
+        SceneManager.LoadScene("Super Gario", LoadSceneMode.Additive);
+        var gario = GameObject.Find("Gario").GetComponent<Rigidbody>();
+        Input.Hold(KeyCode.A);
+        Host.Run(0.5f);
+
+        Assert.Equal(-17, gario.velocity.x);
+        Assert.InRange(gario.transform.position.x, -12.9f, -12.1f);
+        Input.Release(KeyCode.A);
+        Input.Hold(KeyCode.Space);
+        Host.Frame();
+        Input.Release(KeyCode.Space);
+        Assert.Equal(10, gario.velocity.y);
+        Host.Run(1);
+        Assert.InRange(gario.transform.position.y, 499, 500);
+        Host.Run(1.5f);
+        Assert.Equal(494.5f, gario.transform.position.y);
+    }
 }
