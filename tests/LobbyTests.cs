@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Normal.Realtime;
 using UnityEngine;
@@ -246,5 +248,64 @@ public class LobbyTests
         Assert.InRange(gario.transform.position.y, 499, 500);
         Host.Run(1.5f);
         Assert.Equal(494.5f, gario.transform.position.y);
+    }
+
+    [Fact]
+    public void PortalTurnsThePlayerAroundAtKnobl()
+    {
+        var player = lobby.Join("Alice");
+        Input.Hold(KeyCode.D);
+        Host.Run(0.7f);
+
+        Assert.Equal(20, player.transform.position.z);
+        Assert.Equal(-1, player.transform.forward.z, 4);
+        float x = player.transform.position.x;
+        Host.Run(0.2f);
+        Assert.True(player.transform.position.x < x);
+    }
+
+    [Fact]
+    public void CatMeowsWhileThePlayerIsInItsTrigger()
+    {
+        Scenes.Box("Crate", lobby.cat.transform.position, Vector3.one);
+        Host.Frame();
+        Assert.False(lobby.cat.meow.isPlaying);
+
+        lobby.Join("Alice");
+        Input.Hold(KeyCode.A);
+        Host.Run(0.7f);
+        Assert.True(lobby.cat.meow.isPlaying);
+        Host.Run(0.5f);
+        Assert.False(lobby.cat.meow.isPlaying);
+    }
+
+    [Fact]
+    public void SkyboxFollowsThePlayersDepthOnceConnected()
+    {
+        Host.Run(0.5f);
+        Assert.Null(RenderSettings.skybox);
+
+        var player = lobby.Join("Alice");
+        Host.Frame();
+        Assert.Same(lobby.sky.skybox2, RenderSettings.skybox);
+        player.transform.position = new Vector3(0, 0.5f, -600);
+        Host.Frame();
+        Assert.Same(lobby.sky.skybox1, RenderSettings.skybox);
+    }
+
+    [Fact]
+    public void SpeakerTalksOnLoudPartsAndComplainsWithoutASource()
+    {
+        Host.Run(0.2f);
+        Assert.Same(lobby.speaker.sprite1, lobby.speaker.mat.sprite);
+        lobby.speaker.audioSource.timeSamples = 3000;
+        Host.Run(0.2f);
+        Assert.Same(lobby.speaker.sprite2, lobby.speaker.mat.sprite);
+
+        var errors = new StringWriter();
+        Console.SetError(errors);
+        Scenes.Make("Mute").AddComponent<audloudness>();
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Assert.Contains("audloudness.Awake: there was no audioSource set.", errors.ToString());
     }
 }
