@@ -4,6 +4,10 @@ using UnityEngine;
 
 public class CloseOut : MonoBehaviour
 {
+    void Start()
+    {
+        StartCoroutine(CloseOutC());
+    }
 
     IEnumerator CloseOutC()
     {
