@@ -34,7 +34,7 @@ namespace Normal.Realtime
 
         public event Action<Realtime> didConnectToRoom;
         public Room room { get; private set; }
-        public int clientID { get; private set; } = -1;
+        internal int clientID = -1;
 
         /// <summary>Host-facing: builds the prefab of this name, its root inactive as an asset's is.</summary>
         public static void RegisterPrefab(string prefabName, Func<GameObject> build) => prefabs[prefabName] = build;
@@ -95,6 +95,19 @@ namespace Normal.Realtime
     internal sealed class Owner
     {
         public int clientID = -1;
+    }
+
+    /// <summary>What views and transforms share here: the client they are on and who owns them.</summary>
+    public abstract class OwnedByClient : MonoBehaviour
+    {
+        internal Realtime realtime;
+        internal Owner owner = new Owner();
+
+        internal void Join(Realtime client, Owner shared)
+        {
+            realtime = client;
+            owner = shared;
+        }
     }
 
     /// <summary>One instantiated prefab and its copy on each client of the room.</summary>
@@ -176,17 +189,8 @@ namespace Normal.Realtime
         }
     }
 
-    public class RealtimeView : MonoBehaviour
+    public class RealtimeView : OwnedByClient
     {
-        internal Realtime realtime;
-        internal Owner owner = new Owner();
-
-        internal void Join(Realtime client, Owner shared)
-        {
-            realtime = client;
-            owner = shared;
-        }
-
         public bool isOwnedLocallySelf => realtime != null && owner.clientID == realtime.clientID;
 
         public bool isOwnedLocallyInHierarchy
@@ -200,17 +204,8 @@ namespace Normal.Realtime
         }
     }
 
-    public class RealtimeTransform : MonoBehaviour
+    public class RealtimeTransform : OwnedByClient
     {
-        internal Realtime realtime;
-        internal Owner owner = new Owner();
-
-        internal void Join(Realtime client, Owner shared)
-        {
-            realtime = client;
-            owner = shared;
-        }
-
         public void RequestOwnership()
         {
             if (realtime != null) owner.clientID = realtime.clientID;
