@@ -89,6 +89,7 @@ public class LobbyTests
         Host.Run(1);
         Assert.Equal(1, player.pt._playermovemode);
         Assert.Equal(7.5f, player.transform.position.z, 1);
+        Assert.Equal(7.5f, player.pt._velocityz, 3);
         Assert.InRange(camera.fieldOfView, 75, 80);
         Input.Hold(KeyCode.LeftShift);
         Host.Run(1);
@@ -182,6 +183,7 @@ public class LobbyTests
         Input.Hold(KeyCode.LeftShift);
         Host.Run(0.5f);
         Assert.True(copy.anim.GetBool("isRunning"));
+        Assert.Equal(11.5f, copy.pt._velocityz, 3);
         Input.Release(KeyCode.W);
         Host.Run(0.1f);
         Assert.Equal(player.transform.position, copy.transform.position);
