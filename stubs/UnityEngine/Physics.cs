@@ -74,17 +74,16 @@ namespace UnityEngine
             hitInfo = default;
             foreach (var c in Collider.All())
             {
+                Vector3 lo = c.min, hi = c.max, o = ray.origin, d = ray.direction;
                 float near = float.NegativeInfinity, far = float.PositiveInfinity;
-                float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
-                float[] lo = { c.min.x, c.min.y, c.min.z }, hi = { c.max.x, c.max.y, c.max.z };
-                for (int i = 0; i < 3; i++)
+                foreach (var (from, step, low, high) in new[] { (o.x, d.x, lo.x, hi.x), (o.y, d.y, lo.y, hi.y), (o.z, d.z, lo.z, hi.z) })
                 {
-                    if (d[i] == 0)
+                    if (step == 0)
                     {
-                        if (o[i] < lo[i] || o[i] > hi[i]) far = -1;
+                        if (from < low || from > high) far = -1;
                         continue;
                     }
-                    float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
+                    float t1 = (low - from) / step, t2 = (high - from) / step;
                     near = System.Math.Max(near, System.Math.Min(t1, t2));
                     far = System.Math.Min(far, System.Math.Max(t1, t2));
                 }
@@ -102,8 +101,9 @@ namespace UnityEngine
             if (to.y > from.y) return to;
             foreach (var c in Collider.All().Where(c => !c.isTrigger && !c.transform.IsChildOf(mover)))
             {
-                float top = c.max.y;
-                bool over = to.x + half.x > c.min.x && to.x - half.x < c.max.x && to.z + half.z > c.min.z && to.z - half.z < c.max.z;
+                Vector3 min = c.min, max = c.max;
+                float top = max.y;
+                bool over = to.x + half.x > min.x && to.x - half.x < max.x && to.z + half.z > min.z && to.z - half.z < max.z;
                 if (over && from.y - half.y >= top - 1e-3f && to.y - half.y <= top)
                 {
                     to.y = top + half.y;
