@@ -140,6 +140,12 @@ public class LobbyTests
         lobby.ground.material = new Material("Cloud");
         Host.Run(1);
         Assert.Equal(4, Played(steps.cloudSteps));
+        var errors = new StringWriter();
+        Console.SetError(errors);
+        Scenes.Box("Rug", steps.transform.position - new Vector3(0, 0.4f, 0), new Vector3(2, 0.2f, 2));
+        Host.Frame();
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Assert.DoesNotContain("StepsManager", errors.ToString());
 
         steps.transform.parent.position = new Vector3(0, 30, 0);
         Host.Frame();
@@ -184,6 +190,10 @@ public class LobbyTests
         Host.Run(0.5f);
         Assert.True(copy.anim.GetBool("isRunning"));
         Assert.Equal(11.5f, copy.pt._velocityz, 3);
+        copy.name = "Seen";
+        var late = OtherClientsCopy(player).pt;
+        Assert.Equal(2, late._playermovemode);
+        Assert.Equal(11.5f, late._velocityz, 3);
         Input.Release(KeyCode.W);
         Host.Run(0.1f);
         Assert.Equal(player.transform.position, copy.transform.position);
@@ -194,7 +204,8 @@ public class LobbyTests
     public void KnockedFromAnotherClientRagdollsTheOwnersPlayerForFiveSeconds()
     {
         var player = lobby.Join("Alice");
-        OtherClientsCopy(player).GetComponent<PT_Script>().SetKnocked(true);
+        var copy = OtherClientsCopy(player).pt;
+        copy.SetKnocked(true);
         Host.Run(0.05f);
 
         Assert.True(player.ragModel.activeSelf);
@@ -205,6 +216,10 @@ public class LobbyTests
         Host.Run(0.1f);
         Assert.False(player.ragModel.activeSelf);
         Assert.True(player.normModel.activeSelf);
+        Host.Run(1);
+        copy.SetKnocked(true);
+        Host.Run(1);
+        Assert.True(player.ragModel.activeSelf);
     }
 
     [Fact]
@@ -241,14 +256,18 @@ public class LobbyTests
 
         Assert.Equal(-17, gario.velocity.x);
         Assert.InRange(gario.transform.position.x, -12.9f, -12.1f);
-        Input.Release(KeyCode.A);
         Input.Hold(KeyCode.Space);
         Host.Frame();
         Input.Release(KeyCode.Space);
+        Input.Release(KeyCode.A);
+        Assert.Equal(-17, gario.velocity.x);
         Assert.Equal(10, gario.velocity.y);
         Host.Run(1);
         Assert.InRange(gario.transform.position.y, 499, 500);
         Host.Run(1.5f);
+        Assert.Equal(494.5f, gario.transform.position.y);
+        Input.Hold(KeyCode.Space);
+        Host.Run(2.5f);
         Assert.Equal(494.5f, gario.transform.position.y);
     }
 

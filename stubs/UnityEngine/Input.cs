@@ -27,6 +27,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.ContainsKey(key);
         public static bool GetKey(string name) => System.Enum.TryParse(name, true, out KeyCode key) && GetKey(key);
         public static bool GetKeyDown(KeyCode key) => held.TryGetValue(key, out int frame) && frame == Time.frameCount;
+        public static bool GetKeyDown(string name) => System.Enum.TryParse(name, true, out KeyCode key) && GetKeyDown(key);
         public static bool GetButton(string buttonName) => buttonName == "Jump" && GetKey(KeyCode.Space);
 
         public static float GetAxis(string axisName) => axisName switch

@@ -59,6 +59,7 @@ public class StepsManager : MonoBehaviour
         if (Physics.Raycast(new Ray(transform.position, Vector3.down), out hit, 10f))
         {
             Renderer hitRenderer = hit.transform.gameObject.GetComponent<Renderer>();
+            if (hitRenderer == null) return;
             if (hitRenderer.material.name.Contains("Grass"))
             {
                 mat = "grass";

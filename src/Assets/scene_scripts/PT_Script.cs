@@ -35,16 +35,16 @@ public class PT_Script : RealtimeComponent<PT_Model>
 
         if (currentModel != null)
         {
-            // If this is a model that has no data set on it, populate it with the current player name.
+            // If this is a model that has no data set on it, populate it with the current player name and state.
             if (currentModel.isFreshModel)
             {
                 currentModel.playername = _playernameText.text;
-            }
 
-            currentModel.xvelocity = _velocityx;
-            currentModel.zvelocity = _velocityz;
-            currentModel.isknocked = _isknocked;
-            currentModel.playermovemode = _playermovemode;
+                currentModel.xvelocity = _velocityx;
+                currentModel.zvelocity = _velocityz;
+                currentModel.isknocked = _isknocked;
+                currentModel.playermovemode = _playermovemode;
+            }
 
             // Update the local values to match the new model
             UpdatePlayerName();

@@ -230,7 +230,7 @@ public class PlayerController : MonoBehaviour
 
         pt.SetPlayermovemode(playerMoveMode);
 
-        if(this.GetComponent<PT_Script>()._isknocked == true)
+        if(this.GetComponent<PT_Script>()._isknocked == true && !ragModel.activeSelf)
         {
             StartKnockout();
         }
@@ -277,6 +277,6 @@ public class PlayerController : MonoBehaviour
         yield return new WaitForSeconds(5f);
         ragModel.SetActive(false);
         normModel.SetActive(true);
-        GetComponent<PT_Script>()._isknocked = false;
+        GetComponent<PT_Script>().SetKnocked(false);
     }
 }

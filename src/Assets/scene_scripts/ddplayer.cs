@@ -14,7 +14,7 @@ public class ddplayer : MonoBehaviour
     void Update()
     {
         MovePlayer();
-        if(Input.GetKey("space"))
+        if(Input.GetKeyDown("space"))
         {
             Jump();
         }
@@ -30,7 +30,7 @@ public class ddplayer : MonoBehaviour
 
     private void Jump()
     {
-        _playerRigidbody.velocity = new Vector3(0, jumpPower, 0);
+        _playerRigidbody.velocity = new Vector3(_playerRigidbody.velocity.x, jumpPower, 0);
     }
 
     
