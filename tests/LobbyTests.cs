@@ -140,12 +140,8 @@ public class LobbyTests
         lobby.ground.material = new Material("Cloud");
         Host.Run(1);
         Assert.Equal(4, Played(steps.cloudSteps));
-        var errors = new StringWriter();
-        Console.SetError(errors);
         Scenes.Box("Rug", steps.transform.position - new Vector3(0, 0.4f, 0), new Vector3(2, 0.2f, 2));
-        Host.Frame();
-        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
-        Assert.DoesNotContain("StepsManager", errors.ToString());
+        Assert.DoesNotContain("StepsManager", ErrorsWhile(() => Host.Frame()));
 
         steps.transform.parent.position = new Vector3(0, 30, 0);
         Host.Frame();
@@ -323,10 +319,16 @@ public class LobbyTests
         Host.Run(0.2f);
         Assert.Same(lobby.speaker.sprite2, lobby.speaker.mat.sprite);
 
+        Assert.Contains("audloudness.Awake: there was no audioSource set.", ErrorsWhile(() => Scenes.Make("Mute").AddComponent<audloudness>()));
+    }
+
+    /// <summary>What the game logs as errors while the action runs.</summary>
+    static string ErrorsWhile(Action action)
+    {
         var errors = new StringWriter();
         Console.SetError(errors);
-        Scenes.Make("Mute").AddComponent<audloudness>();
+        action();
         Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
-        Assert.Contains("audloudness.Awake: there was no audioSource set.", errors.ToString());
+        return errors.ToString();
     }
 }
