@@ -165,7 +165,7 @@ public class LobbyTests
     static PlayerController OtherClientsCopy(PlayerController player)
     {
         player.name = "Mine";
-        Scenes.Make("Other").AddComponent<Realtime>().Connect("Lobby", default);
+        Scenes.Make("Other").AddComponent<Realtime>().Connect("Lobby");
         return GameObject.Find("Player Object").GetComponent<PlayerController>();
     }
 

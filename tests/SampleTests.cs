@@ -36,12 +36,12 @@ public class SampleTests
     [Fact]
     public void CubeSpawnsOwnedAtOneUpAndItsOwnerMovesItAtFive()
     {
-        Scenes.CubeSample().Connect("Cubes", default);
+        Scenes.CubeSample().Connect("Cubes");
         var cube = GameObject.Find("CubePlayer");
         Assert.Equal(Vector3.up, cube.transform.position);
         Assert.True(cube.GetComponent<RealtimeView>().isOwnedLocallySelf);
         cube.name = "Mine";
-        Scenes.Make("Other").AddComponent<Realtime>().Connect("Cubes", default);
+        Scenes.Make("Other").AddComponent<Realtime>().Connect("Cubes");
         var copy = GameObject.Find("CubePlayer");
 
         Input.Hold(KeyCode.D);
@@ -59,7 +59,7 @@ public class SampleTests
     [Fact]
     public void HoverbirdHangsTheCameraOnItsTargetTurnsFliesJumpsOnceAndFacesItsVelocity()
     {
-        Scenes.HoverbirdSample(out var constraint).Connect("Birds", default);
+        Scenes.HoverbirdSample(out var constraint).Connect("Birds");
         var bird = GameObject.Find("Hoverbird").GetComponent<HoverbirdPlayer>();
         var body = bird.GetComponent<Rigidbody>();
         Assert.Same(bird.cameraTarget, constraint.GetSource(0).sourceTransform);

@@ -11,8 +11,6 @@ namespace Normal.Realtime
 {
     public class Room
     {
-        public struct ConnectOptions { }
-
         public readonly string name;
         internal readonly List<Realtime> clients = new List<Realtime>();
         internal readonly List<Replica> replicas = new List<Replica>();
@@ -46,7 +44,7 @@ namespace Normal.Realtime
             clients = 0;
         }
 
-        public void Connect(string roomName, Room.ConnectOptions connectOptions)
+        public void Connect(string roomName)
         {
             if (!rooms.TryGetValue(roomName, out var joined)) rooms[roomName] = joined = new Room(roomName);
             room = joined;

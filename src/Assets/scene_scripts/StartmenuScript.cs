@@ -28,7 +28,7 @@ public class StartmenuScript : MonoBehaviour
                         {
                             Debug.Log("Username is valid");
                             ph.name = textInput.text;
-                            rt.Connect("Lobby", default(Room.ConnectOptions));
+                            rt.Connect("Lobby");
                             canavasMenu.SetActive(false);
                         } else
                         {
