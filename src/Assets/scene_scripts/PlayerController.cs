@@ -225,8 +225,8 @@ public class PlayerController : MonoBehaviour
         head.rotation = playerCamera.transform.rotation;
         head.Rotate(0, 90, -90);
 
-        StartCoroutine(StubsVelocityX(characterController.velocity.x));
-        StartCoroutine(StubsVelocityZ(characterController.velocity.z));
+        StartCoroutine(SendVelocityX(characterController.velocity.x));
+        StartCoroutine(SendVelocityZ(characterController.velocity.z));
 
         pt.SetPlayermovemode(playerMoveMode);
 
@@ -249,13 +249,13 @@ public class PlayerController : MonoBehaviour
         }
     }
 
-    IEnumerator StubsVelocityX(float velocityX)
+    IEnumerator SendVelocityX(float velocityX)
     {
         yield return new WaitForSeconds(0.2f);
         pt.SetVelocityX(velocityX);
     }
 
-    IEnumerator StubsVelocityZ(float velocityZ)
+    IEnumerator SendVelocityZ(float velocityZ)
     {
         yield return new WaitForSeconds(0.2f);
         pt.SetVelocityZ(velocityZ);
