@@ -42,7 +42,7 @@ public class cafeLoader : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if ((!SceneManager.GetSceneByName("Super Gario").isLoaded))
+        if (!SceneManager.GetSceneByName("Super Gario").isLoaded)
         {
             if (hasStarted)
             {
