@@ -44,7 +44,7 @@ namespace Normal.Realtime.Serialization
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class RealtimeModelAttribute : Attribute
     {
-        public RealtimeModelAttribute(bool createMetaModel) { }
+        public RealtimeModelAttribute() { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -2,7 +2,7 @@ using System;
 using Normal.Realtime;
 using Normal.Realtime.Serialization;
 
-[RealtimeModel(false)]
+[RealtimeModel]
 public partial class PT_Model
 {
     [RealtimeProperty(1, true, true)]
